@@ -1,0 +1,105 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace GameLibrary
+{
+    /// <summary>
+    /// Moves Value between 0 and 1 over about durationMs, reversible mid-flight; it stops at either
+    /// end.
+    /// </summary>
+    public class AnimatedScale
+    {
+        private readonly int m_durationMs;
+        private Dir m_direction;
+        private bool m_directionChanged;
+        private float m_msToTarget;
+        private float? m_lastUpdateMs;
+
+        public AnimatedScale(int durationMs) {
+            m_durationMs = durationMs;
+            Value = 0;
+            Stop();
+        }
+
+        public float Value { get; private set; }
+
+        public void ToUpper() {
+            Direction = Dir.Up;
+        }
+
+        public void ToLower() {
+            Direction = Dir.Down;
+        }
+
+        private void Stop() {
+            m_direction = Dir.None;
+        }
+
+        private Dir Direction {
+            get { return m_direction; }
+            set {
+                if (m_direction == value) {
+                    return;
+                }
+                m_direction = value;
+                m_directionChanged = true;
+                // Clearing the timestamp makes the next Update only re-anchor time, so time spent
+                // before a direction change never counts toward the new motion.
+                m_lastUpdateMs = null;
+            }
+        }
+
+        public void Update(GameTime gameTime) {
+            double ms;
+            if (!m_lastUpdateMs.HasValue) {
+                m_lastUpdateMs = (float) gameTime.TotalGameTime.TotalMilliseconds;
+                ms = 0;
+                
+            }
+            else {
+                ms = Math.Max(gameTime.TotalGameTime.TotalMilliseconds - m_lastUpdateMs.Value, 0.0);
+                m_lastUpdateMs = (float) gameTime.TotalGameTime.TotalMilliseconds;
+            }
+            if (m_directionChanged) {
+                // The remaining duration scales with the distance still to cover: with 2000 ms and
+                // Value 0.25, going up takes 0.75*2000 = 1500 ms for the remaining 0.75.
+                var dir = Direction == Dir.Up ? Dir.Down : Dir.Up;
+                var opp = dir == Dir.Up ? 1 - Value : Value;
+                var yrOm = 1 - opp;
+                m_msToTarget = yrOm*m_durationMs;
+                m_directionChanged = false;
+            }
+
+            if (ms > 0) {
+                switch (Direction) {
+                    case Dir.Up:
+                        // Step is elapsed/remaining-time of the whole remaining distance; at
+                        // exactly Value 1 going up (or 0 going down) m_msToTarget is 0, and the
+                        // division yields infinity, which the clamp below catches.
+                        Value += (float)ms/m_msToTarget;
+                        break;
+                    case Dir.Down:
+                        Value -= (float)ms/m_msToTarget;
+                        break;
+                    case Dir.None:
+                        return;
+                }
+            }
+            // Overshoot is clamped and the animation stopped so Value stays within 0..1.
+            if (Value < 0) {
+                Value = 0;
+                Stop();
+            }
+            else if (Value > 1) {
+                Value = 1;
+                Stop();
+            }
+        }
+
+        private enum Dir {
+            Up, 
+            Down,
+            None
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+
+namespace GameLibrary.Layers
+{
+    public class GrayscaleEffect : SimpleEffect
+    {
+        /// <summary>
+        /// Only picks the shader asset; all parameters come from SimpleEffect.
+        /// </summary>
+        public GrayscaleEffect(ContentManager content) : base(content.Load<Effect>("FX/grayscale")) { }
+    }
+}
