@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using MyDataTypes;
-using GameLibrary.Objects.Particles;
 
 
 namespace LunarPanda

@@ -4,8 +4,9 @@ namespace GameLibrary
 	{
         /// <summary>
         /// forceRestart asks for playback from the start even if the sound is already playing.
+        /// Whether a cue loops is authored in the sound bank, not chosen here.
         /// </summary>
-        void Play(bool forceRestart);
+        void Play(bool forceRestart = false);
         void Stop(bool immediate = true);
 	}
 }

@@ -153,6 +153,9 @@ namespace MyDataTypes
 
             [ContentSerializer(Optional = true)]
             public float Scale { get; set; }
+
+            [ContentSerializer(Optional = true)]
+            public bool GrandFinale { get; set; }
         }
 
         public class FloatingIsland : PlanetJunk

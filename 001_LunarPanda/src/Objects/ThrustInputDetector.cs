@@ -17,11 +17,11 @@ namespace LunarPanda.Objects {
             if (GamePads.IsPressed(Buttons.A) ||
                 Keyboard.GetState().IsKeyDown(Keys.Space)) {
               IsThrusting = true;
-              return State.Triggered;
+              return State.Active;
             }
 
             IsThrusting = false;
-            return State.Cleared;
+            return State.Inactive;
         }
 
         /// <summary>

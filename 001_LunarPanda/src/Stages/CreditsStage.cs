@@ -46,8 +46,8 @@ namespace LunarPanda.Stages
                     "Music and Sound Effects\n  Sam Carver",
                     "Special Thanks\n  Kim\n  Rosa\n  Theo\n  Nadia\n  Ben\n  Lia\n  Ola Brandt\n  Tom Reyes"
                 };
-            m_screenFader = new ScreenFader(milliseconds: 1000, circleSizeRatio: 0.6f);
-            m_textFader = new TextFader(milliseconds: 1000, font: content.Load<SpriteFont>("Fonts/Retro41"));
+            m_screenFader = new ScreenFader(fadeDurationMs: 1000, maxBrightness: 0.6f);
+            m_textFader = new TextFader(fadeDurationMs: 1000, font: content.Load<SpriteFont>("Fonts/Retro41"));
         }
 
         public void Update(GameTime gameTime)
@@ -94,7 +94,7 @@ namespace LunarPanda.Stages
         {
             spriteBatch.GraphicsDevice.Clear(Color.Black);
             m_screenFader.Draw(spriteBatch);
-            m_textFader.Draw(spriteBatch, Alignment.Centered, padding: 20);
+            m_textFader.Draw(spriteBatch, Alignment.Center, screenMargin: 20);
         }
 
         public bool JustStarted { private get; set; }

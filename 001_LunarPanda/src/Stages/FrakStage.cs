@@ -44,8 +44,8 @@ namespace LunarPanda.Stages
                 // OnEnter.
                 m_startTimeMs = gameTime.TotalGameTime.TotalMilliseconds;
                 JustStarted = false;
-                // Looped, so the sound keeps playing until something else stops it.
-                m_pandadeath.Play(looped: true);
+                // Restarted from the start on every crash.
+                m_pandadeath.Play(forceRestart: true);
             }
 
             double stageTimeSecs = (gameTime.TotalGameTime.TotalMilliseconds - m_startTimeMs) / 1000;

@@ -1,4 +1,5 @@
 using GameLibrary;
+using GameLibrary.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -27,12 +28,12 @@ namespace LunarPanda.Stages
             m_screen = content.Load<Texture2D>("Instructions/Instructions");
             var font = content.Load<SpriteFont>("Fonts/Retro41");
             // Left and right step through the menu, which has only one entry.
-            m_menu = new Menu(stepUp: new LeftInputDetector(), stepDown: new RightInputDetector(), selectSound: TheGame.Instance.Audio.Request("menuselect"));
+            m_menu = new Menu(previousInputDetector: new LeftInputDetector(), nextInputDetector: new RightInputDetector(), menuSelectSound: TheGame.Instance.Audio.Request("menuselect"));
             int initialY = m_graphics.PreferredBackBufferHeight - 32;
             int x = m_graphics.PreferredBackBufferWidth;
             // Placed one seventh of the screen width in from the right edge, 32 pixels above the
             // bottom.
-            m_menu.Add(new FocusableText(font, "i'm ready...", x - m_graphics.PreferredBackBufferWidth / 7, initialY), true);
+            m_menu.Add(new WobblingFocusableText(font, "i'm ready...", x - m_graphics.PreferredBackBufferWidth / 7, initialY), true);
         }
 
         public void Update(GameTime gameTime)

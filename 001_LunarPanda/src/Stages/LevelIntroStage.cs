@@ -106,7 +106,7 @@ namespace LunarPanda.Stages
             if (JustStarted)
             {
                 m_stopwatch = Stopwatch.StartNew();
-                m_chatMusic.Play(looped: true);
+                m_chatMusic.Play(forceRestart: true);
                 m_tickerUpdatedMs = gameTime.TotalGameTime.TotalMilliseconds;
                 JustStarted = false;
             }

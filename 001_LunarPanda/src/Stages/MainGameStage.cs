@@ -241,7 +241,7 @@ namespace LunarPanda.Stages
                         if (goToOwStage)
                         {
                             m_flyingMusic.Stop();
-                            m_theGame.GameStage = TheGame.IsTrialMode ? GameStage.TrialOver : GameStage.OwFart;
+                            m_theGame.GameStage = TheGame.IsTrialMode ? GameStage.MenuScreen : GameStage.Finale;
                             return;
                         }
                     }

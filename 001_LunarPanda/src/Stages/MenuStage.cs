@@ -1,4 +1,5 @@
 using GameLibrary;
+using GameLibrary.UI;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -30,7 +31,7 @@ namespace LunarPanda.Stages
         private QuitInputDetector m_quitInputDetector;
         private bool m_isQuitInteraction;
         private CountdownTimer m_creditsTimer;
-        private FocusableText m_startGameText;
+        private WobblingFocusableText m_startGameText;
 
         public MenuStage(IGame theGame, GameStats gameStats)
         {
@@ -100,10 +101,10 @@ namespace LunarPanda.Stages
 
             // Start sits an eighth of the screen width left of center and Exit the same distance
             // right; its text is set every Update from trial mode.
-            m_startGameText = new FocusableText(font, "TEXT", menuCenterX - m_graphics.PreferredBackBufferWidth/8 , menuY);
+            m_startGameText = new WobblingFocusableText(font, "TEXT", menuCenterX - m_graphics.PreferredBackBufferWidth/8 , menuY);
             m_menu.Add(m_startGameText);
 
-            m_menu.Add(new FocusableText(font, "Exit", menuCenterX + m_graphics.PreferredBackBufferWidth / 8, menuY), isDefaultIndex: true);
+            m_menu.Add(new WobblingFocusableText(font, "Exit", menuCenterX + m_graphics.PreferredBackBufferWidth / 8, menuY), resetSelection: true);
         }
 
         /// <summary>
@@ -160,7 +161,7 @@ namespace LunarPanda.Stages
                     m_gameStats.Reset();
                     // Only the very first start of the session shows how to play; s_veryFirstCall
                     // is cleared in OnExit.
-                    m_theGame.GameStage = s_veryFirstCall ? GameStage.HowToPlay : GameStage.SelectSpacecraft;
+                    m_theGame.GameStage = s_veryFirstCall ? GameStage.Instructions : GameStage.LevelIntro;
 
                     GamePads.SetFocusedPlayerFromPreviousButtonPress();
                     break;

@@ -1,4 +1,5 @@
 using GameLibrary;
+using GameLibrary.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -16,10 +17,10 @@ namespace LunarPanda.Stages
             m_mainGameStage = mainGameStage;
             m_pauseFont = TheGame.Instance.ResourceManager.Load<SpriteFont>("Fonts/Retro41");
             m_screenCenterX = graphics.PreferredBackBufferWidth / 2;
-            Add(new FocusableText(m_pauseFont, "Resume", m_screenCenterX , GetItemY(0)));
-            Add(new FocusableText(m_pauseFont, "Toggle Widescreen", m_screenCenterX , GetItemY(1)));
-            Add(new FocusableText(m_pauseFont, "Restart Level", m_screenCenterX , GetItemY(2)));
-            Add(new FocusableText(m_pauseFont, "Exit to menu", m_screenCenterX , GetItemY(3)));
+            Add(new WobblingFocusableText(m_pauseFont, "Resume", m_screenCenterX , GetItemY(0)));
+            Add(new WobblingFocusableText(m_pauseFont, "Toggle Widescreen", m_screenCenterX , GetItemY(1)));
+            Add(new WobblingFocusableText(m_pauseFont, "Restart Level", m_screenCenterX , GetItemY(2)));
+            Add(new WobblingFocusableText(m_pauseFont, "Exit to menu", m_screenCenterX , GetItemY(3)));
         }
 
         private static int GetItemY(int i)
@@ -49,8 +50,8 @@ namespace LunarPanda.Stages
                     // Exit and selects the confirmation; only accepting item 4 leaves to the menu.
                     if (Count == 4)
                     {
-                        Add(new FocusableText(m_pauseFont, "Definitely Exit", m_screenCenterX, GetItemY(4)),
-                            isDefaultIndex: false);
+                        Add(new WobblingFocusableText(m_pauseFont, "Definitely Exit", m_screenCenterX, GetItemY(4)),
+                            resetSelection: false);
                         SetEnabled(3, false);
                         SelectedIndex = 4;
                     }

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using GameLibrary;
-using GameLibrary.Objects.Particles;
 using LunarPanda.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using GameLibrary.Layers;
 
 namespace GameLibrary.UI
 {
@@ -8,7 +9,7 @@ namespace GameLibrary.UI
     /// Draws a nine-slice panel: the corners are fixed size, the edges stretch along one axis and
     /// the centre stretches in both.
     /// </summary>
-    public class BorderBitmap
+    public class BorderBitmap : Background
     {
         private readonly Texture2D m_texture;
         private readonly int m_cornerPixels;
@@ -24,7 +25,7 @@ namespace GameLibrary.UI
             m_cornerPixels = cornerPixels;
         }
 
-        public void Draw(SpriteBatch spriteBatch, int x, int y, int width, int height)
+        public override void Draw(SpriteBatch spriteBatch, int x, int y, int width, int height)
         {
             var sourceArea = new Rectangle(0, 0, m_texture.Width, m_texture.Height);
             // The texture's centre after removing cornerPixels on every side; e.g. a 32x32 texture
