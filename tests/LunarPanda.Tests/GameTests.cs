@@ -172,6 +172,7 @@ namespace LunarPanda.Tests
         [Fact]
         public void J06_Pause_FreezesResumesTogglesRestartsAndExitsOnlyWhenConfirmed()
         {
+            // Return selects in the pause menu; Space would select and thrust too.
             m_host.StartLevel(1);
             m_host.Frames(5);
             var panda = m_host.Play.MrPanda;
@@ -183,7 +184,7 @@ namespace LunarPanda.Tests
             var frozen = altitude();
             m_host.Frames(20);
             Assert.Equal(frozen, altitude());
-            m_host.Press("space");
+            m_host.Press("Return");
             Assert.False(paused());
             m_host.Frames(5);
             Assert.True(altitude() < frozen);
@@ -191,7 +192,7 @@ namespace LunarPanda.Tests
             m_host.Press("Escape");
             m_host.Press("Down");
             var narrow = m_host.On(() => TheGame.Instance.UseNarrowScreen);
-            m_host.Press("space");
+            m_host.Press("Return");
             m_host.Frames(5);
             Assert.Equal(!narrow, m_host.On(() => TheGame.Instance.UseNarrowScreen));
             Assert.True(paused());
@@ -199,18 +200,18 @@ namespace LunarPanda.Tests
 
             var fallen = altitude();
             m_host.Press("Down");
-            m_host.Press("space");
+            m_host.Press("Return");
             Assert.False(paused());
             Assert.True(altitude() > fallen, "the level starts again from the top");
 
             m_host.Press("Escape");
             var pawsMenu = (Menu)Get(m_host.Play, "m_pauseMenu");
             for (int i = 0; i < 3; i++) m_host.Press("Down");
-            m_host.Press("space");
+            m_host.Press("Return");
             m_host.Frames(5);
             Assert.Equal(5, m_host.On(() => pawsMenu.Count));
             Assert.Equal(GameStage.MainGame, m_host.Stage);
-            m_host.Press("space");
+            m_host.Press("Return");
             m_host.WaitForStage(GameStage.MenuScreen, 1);
         }
 
@@ -354,6 +355,8 @@ namespace LunarPanda.Tests
                 menu.SetEnabled(1, false);
                 m_host.EachFrame = menu.Update;
             });
+            // The detectors wait to see the keys up before they take a press.
+            m_host.Frames(2);
             try
             {
                 System.Func<int> selected = () => m_host.On(() => (int)Get(menu, "SelectedIndex"));
