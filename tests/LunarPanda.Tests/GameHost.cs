@@ -114,7 +114,7 @@ namespace LunarPanda.Tests
 
         public double GameSeconds { get { return On(() => Time.TotalGameTime.TotalSeconds); } }
 
-        string Describe()
+        public string Describe()
         {
             return On(() =>
             {

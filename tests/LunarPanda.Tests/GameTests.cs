@@ -145,11 +145,14 @@ namespace LunarPanda.Tests
             // The ground away from the landing zones.
             m_host.StartLevel(1);
             Thread.Sleep(1100);
-            var zones = Zones();
-            var x = new[] { 200f, 640f, 1100f }.First(o => zones.All(z => System.Math.Abs(z.Position.X - o) > 120));
-            m_host.On(() => m_host.PlacePanda(new Vector2(x, 400), new Vector2(0, -5)));
+            DropAwayFromTheZones();
             m_host.WaitUntil(() => (GameStage)Get(TheGame.Instance, "m_gameStage") != GameStage.MainGame, 5, "the crash");
             Assert.Equal(GameStage.Frak, m_host.Stage);
+
+            // Falling off the bottom of the screen, even while still invincible.
+            m_host.StartLevel(1);
+            m_host.On(() => m_host.PlacePanda(new Vector2(640, -300), Vector2.Zero));
+            m_host.WaitForStage(GameStage.Frak, 1);
 
             // A fuel pod refills to the level's starting fuel.
             m_host.StartLevel(1);
@@ -241,9 +244,9 @@ namespace LunarPanda.Tests
         {
             m_host.StartLevel(1);
             var before = m_host.On(() => TheGame.Instance.ScreenShot);
-            // Falling off the bottom of the screen.
-            m_host.On(() => m_host.PlacePanda(new Vector2(640, -300), Vector2.Zero));
-            m_host.WaitForStage(GameStage.Frak, 1);
+            Thread.Sleep(1100);
+            DropAwayFromTheZones();
+            m_host.WaitForStage(GameStage.Frak, 5);
             Assert.NotSame(before, m_host.On(() => TheGame.Instance.ScreenShot));
             var frak = m_host.StageOf<FrakStage>(GameStage.Frak);
             var startMs = m_host.On(() => (double)Get(frak, "m_startTimeMs"));
@@ -260,7 +263,7 @@ namespace LunarPanda.Tests
                 m_host.On(() => Guide.IsTrialMode = false);
                 m_host.StartLevel(3);
                 ChaseUntilStageChanges(() => LevelActorsOf("m_planetJunk").OfType<FinaleActor>().Single().WorldPosition);
-                Assert.Equal(GameStage.Finale, m_host.Stage);
+                Assert.True(GameStage.Finale == m_host.Stage, m_host.Describe() + " landing sprite " + m_host.On(() => Get(m_host.Play.MrPanda, "LandingSprite").ToString()));
                 // The finale times itself by the clock, not by game time.
                 var seconds = Stopwatch.StartNew();
                 m_host.WaitForStage(GameStage.Credits, 5);
@@ -457,6 +460,16 @@ namespace LunarPanda.Tests
                 m_host.PlacePanda(target() + new Vector2(size.X / 2, 0), Vector2.Zero);
                 return false;
             }, 5, "a collision");
+        }
+
+        /// <summary>
+        /// Drops the panda fast onto the ground away from the landing zones.
+        /// </summary>
+        void DropAwayFromTheZones()
+        {
+            var zones = Zones();
+            var x = new[] { 200f, 640f, 1100f }.First(o => zones.All(z => System.Math.Abs(z.Position.X - o) > 120));
+            m_host.On(() => m_host.PlacePanda(new Vector2(x, 400), new Vector2(0, -5)));
         }
 
         /// <summary>
