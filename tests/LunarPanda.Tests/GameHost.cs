@@ -119,7 +119,7 @@ namespace LunarPanda.Tests
             return On(() =>
             {
                 var panda = Play.MrPanda;
-                return string.Format("{0}, panda at x {1}, altitude {2}, velocity {3}, angle {4}, scroll {5}, bounds {6}", Get(TheGame.Instance, "m_gameStage"),
+                return string.Format("{0}, panda at x {1}, altitude {2}, velocity {3}, angle {4}, scroll {5}, bounds {6}", CurrentStage,
                     Get(panda, "m_x"), Get(panda, "m_altitude"), Get(panda, "m_velocity"), panda.DisplayAngle, Get(Play, "m_backgroundScroll"), panda.CurrentSprite.ScreenBounds);
             });
         }
@@ -129,11 +129,16 @@ namespace LunarPanda.Tests
             for (int i = 0; i < count; i++) On(() => { });
         }
 
-        public GameStage Stage { get { return On(() => (GameStage)Get(TheGame.Instance, "m_gameStage")); } }
+        /// <summary>
+        /// The stage as the game thread sees it; read it there.
+        /// </summary>
+        public static GameStage CurrentStage { get { return (GameStage)Get(TheGame.Instance, "m_gameStage"); } }
+
+        public GameStage Stage { get { return On(() => CurrentStage); } }
 
         public double WaitForStage(GameStage stage, double timeoutSeconds)
         {
-            return WaitUntil(() => (GameStage)Get(TheGame.Instance, "m_gameStage") == stage, timeoutSeconds, stage.ToString());
+            return WaitUntil(() => CurrentStage == stage, timeoutSeconds, stage.ToString());
         }
 
         public void GoTo(GameStage stage)
@@ -205,32 +210,43 @@ namespace LunarPanda.Tests
 
         public Vector2 PandaSize { get { return On(() => (Vector2)Get(Play.MrPanda, "m_sizePixels")); } }
 
+        public int SelectedIndex(GameLibrary.Menu menu)
+        {
+            return On(() => (int)Get(menu, "SelectedIndex"));
+        }
+
         public static object Get(object target, string name)
         {
-            var type = target as Type ?? target.GetType();
-            var instance = target is Type ? null : target;
-            for (; type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, Members);
-                if (field != null) return field.GetValue(instance);
-                var property = type.GetProperty(name, Members);
-                if (property != null) return property.GetValue(instance);
-            }
-            throw new MissingMemberException(name);
+            var member = Find(target, name);
+            var field = member as FieldInfo;
+            return field != null ? field.GetValue(Receiver(target)) : ((PropertyInfo)member).GetValue(Receiver(target));
         }
 
         public static void Set(object target, string name, object value)
         {
-            var type = target as Type ?? target.GetType();
-            var instance = target is Type ? null : target;
-            for (; type != null; type = type.BaseType)
+            var member = Find(target, name);
+            var field = member as FieldInfo;
+            if (field != null) field.SetValue(Receiver(target), value);
+            else ((PropertyInfo)member).SetValue(Receiver(target), value);
+        }
+
+        /// <summary>
+        /// A field or property of any visibility, on the object's type or a base; a Type as the
+        /// target means a static member.
+        /// </summary>
+        static MemberInfo Find(object target, string name)
+        {
+            for (var type = target as Type ?? target.GetType(); type != null; type = type.BaseType)
             {
-                var field = type.GetField(name, Members);
-                if (field != null) { field.SetValue(instance, value); return; }
-                var property = type.GetProperty(name, Members);
-                if (property != null) { property.SetValue(instance, value); return; }
+                var member = (MemberInfo)type.GetField(name, Members) ?? type.GetProperty(name, Members);
+                if (member != null) return member;
             }
             throw new MissingMemberException(name);
+        }
+
+        static object Receiver(object target)
+        {
+            return target is Type ? null : target;
         }
     }
 

@@ -51,7 +51,7 @@ namespace LunarPanda.Tests
             m_host.GoTo(GameStage.MenuScreen);
             var menuStage = m_host.StageOf<MenuStage>(GameStage.MenuScreen);
             var menu = (Menu)Get(menuStage, "m_menu");
-            System.Func<int> selected = () => m_host.On(() => (int)Get(menu, "SelectedIndex"));
+            System.Func<int> selected = () => m_host.SelectedIndex(menu);
             System.Func<string> startText = () => m_host.On(() => ((WobblingFocusableText)Get(menuStage, "m_startGameText")).Text);
 
             Assert.Equal("Try Game", startText());
@@ -146,7 +146,7 @@ namespace LunarPanda.Tests
             m_host.StartLevel(1);
             Thread.Sleep(1100);
             DropAwayFromTheZones();
-            m_host.WaitUntil(() => (GameStage)Get(TheGame.Instance, "m_gameStage") != GameStage.MainGame, 5, "the crash");
+            m_host.WaitUntil(() => CurrentStage != GameStage.MainGame, 5, "the crash");
             Assert.Equal(GameStage.Frak, m_host.Stage);
 
             // Falling off the bottom of the screen, even while still invincible.
@@ -362,7 +362,7 @@ namespace LunarPanda.Tests
             m_host.Frames(2);
             try
             {
-                System.Func<int> selected = () => m_host.On(() => (int)Get(menu, "SelectedIndex"));
+                System.Func<int> selected = () => m_host.SelectedIndex(menu);
                 m_host.Press("Right");
                 Assert.Equal(2, selected());
                 m_host.Press("Right");
@@ -391,7 +391,7 @@ namespace LunarPanda.Tests
                 m_host.StartLevel(1);
                 Thread.Sleep(1100);
                 LandOn(Zones().First(o => o.Score == LunarSurface.EasyScore), velocity, MathHelper.ToRadians(degrees));
-                m_host.WaitUntil(() => (GameStage)Get(TheGame.Instance, "m_gameStage") != GameStage.MainGame, 3, "the landing");
+                m_host.WaitUntil(() => CurrentStage != GameStage.MainGame, 3, "the landing");
                 Assert.True((safe ? GameStage.SafeLanding : GameStage.Frak) == m_host.Stage, string.Format("{0} at {1} degrees and {2}", m_host.Stage, degrees, velocity));
             }
         }
@@ -456,7 +456,7 @@ namespace LunarPanda.Tests
             var size = m_host.PandaSize;
             m_host.WaitUntil(() =>
             {
-                if ((GameStage)Get(TheGame.Instance, "m_gameStage") != GameStage.MainGame) return true;
+                if (CurrentStage != GameStage.MainGame) return true;
                 m_host.PlacePanda(target() + new Vector2(size.X / 2, 0), Vector2.Zero);
                 return false;
             }, 5, "a collision");
