@@ -40,6 +40,9 @@ namespace LunarPanda.Tests
                 try
                 {
                     TheGame.Instance.Components.Add(this);
+                    // The game places its sprites when it draws them, so every update needs a draw
+                    // after it; with a fixed step a slow software renderer skips draws to catch up.
+                    TheGame.Instance.IsFixedTimeStep = false;
                     ready.Set();
                     TheGame.Instance.Run();
                 }

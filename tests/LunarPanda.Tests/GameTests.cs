@@ -153,9 +153,6 @@ namespace LunarPanda.Tests
             m_host.StartLevel(1);
             m_host.On(() => m_host.PlacePanda(new Vector2(640, -300), Vector2.Zero));
             m_host.WaitForStage(GameStage.Frak, 1);
-            // The panda's sprite is placed only when drawn, so until a frame is drawn after the
-            // restart the level still sees it below the screen: let the game restart it.
-            m_host.WaitUntil(() => CurrentStage == GameStage.MainGame && m_host.Play.MrPanda.CurrentSprite.ScreenBounds.Bottom < 720, 5, "the restart");
 
             // A fuel pod refills to the level's starting fuel.
             m_host.StartLevel(1);
