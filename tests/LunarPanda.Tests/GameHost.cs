@@ -176,10 +176,10 @@ namespace LunarPanda.Tests
         /// <summary>
         /// Holds a key down through the window for a few frames.
         /// </summary>
-        public void Press(string key, int holdMs = 150)
+        public void Press(string key)
         {
             Xdotool("keydown " + key);
-            Thread.Sleep(holdMs);
+            Thread.Sleep(150);
             Xdotool("keyup " + key);
             Frames(3);
         }

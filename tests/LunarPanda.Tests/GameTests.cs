@@ -157,13 +157,7 @@ namespace LunarPanda.Tests
             // A fuel pod refills to the level's starting fuel.
             m_host.StartLevel(1);
             m_host.On(() => m_host.Stats.Fuel = 100);
-            m_host.WaitUntil(() =>
-            {
-                var pods = LevelActorsOf("m_fuelPods");
-                if (pods.Count == 0) return true;
-                m_host.PlacePanda(pods[0].WorldPosition + new Vector2(m_host.Play.MrPanda.CurrentSprite.ActualWidth / 2, 0), Vector2.Zero);
-                return false;
-            }, 3, "the fuel pod");
+            Chase(() => LevelActorsOf("m_fuelPods")[0].WorldPosition, () => LevelActorsOf("m_fuelPods").Count == 0, 3, "the fuel pod");
             Assert.Equal(1000, m_host.On(() => m_host.Stats.Fuel));
 
             var zone = Zones().First(o => o.Score == LunarSurface.EasyScore);
@@ -287,10 +281,11 @@ namespace LunarPanda.Tests
             var credits = m_host.StageOf<CreditsStage>(GameStage.Credits);
             var texts = (string[])Get(credits, "m_text");
             var textFader = Get(credits, "m_textFader");
-            Assert.Equal(texts[0], m_host.On(() => (string)Get(textFader, "m_targetText") ?? (string)Get(textFader, "m_currentText")));
+            System.Func<string> card = () => m_host.On(() => (string)Get(textFader, "m_targetText") ?? (string)Get(textFader, "m_currentText"));
+            Assert.Equal(texts[0], card());
             var seconds = m_host.WaitUntil(() => (int)Get(credits, "m_frameIndex") == 1, 10, "the second card");
             Assert.InRange(seconds, 6, 8);
-            Assert.Equal(texts[1], m_host.On(() => (string)Get(textFader, "m_targetText") ?? (string)Get(textFader, "m_currentText")));
+            Assert.Equal(texts[1], card());
 
             m_host.Press("space");
             m_host.WaitForStage(GameStage.MenuScreen, 1);
@@ -447,19 +442,24 @@ namespace LunarPanda.Tests
             return (List<LevelActor>)Get(Get(m_host.Play, field), "m_actors");
         }
 
-        /// <summary>
-        /// Keeps the panda's left edge on a moving target each frame until play ends: collisions
-        /// test the panda's outline, which a target smaller than the panda may sit inside.
-        /// </summary>
         void ChaseUntilStageChanges(System.Func<Vector2> target)
+        {
+            Chase(target, () => CurrentStage != GameStage.MainGame, 5, "a collision");
+        }
+
+        /// <summary>
+        /// Keeps the panda's left edge on a moving target each frame until done: collisions test
+        /// the panda's outline, which a target smaller than the panda may sit inside.
+        /// </summary>
+        void Chase(System.Func<Vector2> target, System.Func<bool> done, double timeoutSeconds, string what)
         {
             var size = m_host.PandaSize;
             m_host.WaitUntil(() =>
             {
-                if (CurrentStage != GameStage.MainGame) return true;
+                if (done()) return true;
                 m_host.PlacePanda(target() + new Vector2(size.X / 2, 0), Vector2.Zero);
                 return false;
-            }, 5, "a collision");
+            }, timeoutSeconds, what);
         }
 
         /// <summary>
