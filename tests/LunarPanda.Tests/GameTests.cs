@@ -28,12 +28,18 @@ namespace LunarPanda.Tests
         public void J01_Start_SplashLastsTheIntroVideoOrUntilSkippedThenShowsTheMenu()
         {
             m_host.WaitForStage(GameStage.Splash, 30);
-            // The splash times itself by the clock, not by game time.
-            var seconds = Stopwatch.StartNew();
             m_host.WaitForStage(GameStage.MenuScreen, 10);
             var videoSeconds = m_host.On(() => (double)Get(m_host.StageOf<SplashStage>(GameStage.Splash), "m_stageDurationSeconds"));
             Assert.Equal(2.0, videoSeconds, 2);
-            Assert.InRange(seconds.Elapsed.TotalSeconds, 1.8, 5);
+            // The splash times itself by the clock from its first Update, which comes in the frame
+            // after it is entered, so a clock started as it is entered can't see it end early.
+            var seconds = m_host.On(() =>
+            {
+                TheGame.Instance.GameStage = GameStage.Splash;
+                return Stopwatch.StartNew();
+            });
+            m_host.WaitForStage(GameStage.MenuScreen, 10);
+            Assert.InRange(seconds.Elapsed.TotalSeconds, videoSeconds, 5);
 
             foreach (var key in new[] { "Escape", "space" })
             {
@@ -256,12 +262,19 @@ namespace LunarPanda.Tests
             {
                 m_host.On(() => Guide.IsTrialMode = false);
                 m_host.StartLevel(3);
-                ChaseUntilStageChanges(() => LevelActorsOf("m_planetJunk").OfType<FinaleActor>().Single().WorldPosition);
+                // The finale times itself by the clock from the frame the panda reaches it. The
+                // clock here restarts on the game thread each time the panda is placed, so its
+                // last start comes in an earlier frame than the finale's.
+                Stopwatch seconds = null;
+                ChaseUntilStageChanges(() =>
+                {
+                    seconds = Stopwatch.StartNew();
+                    return LevelActorsOf("m_planetJunk").OfType<FinaleActor>().Single().WorldPosition;
+                });
                 Assert.True(GameStage.Finale == m_host.Stage, m_host.Describe() + " landing sprite " + m_host.On(() => Get(m_host.Play.MrPanda, "LandingSprite").ToString()));
-                // The finale times itself by the clock, not by game time.
-                var seconds = Stopwatch.StartNew();
+                var videoSeconds = m_host.On(() => (double)Get(m_host.StageOf<FinaleStage>(GameStage.Finale), "m_stageDurationSeconds"));
                 m_host.WaitForStage(GameStage.Credits, 5);
-                Assert.InRange(seconds.Elapsed.TotalSeconds, 1.7, 4);
+                Assert.InRange(seconds.Elapsed.TotalSeconds, videoSeconds, 4);
 
                 m_host.On(() => Guide.IsTrialMode = true);
                 m_host.StartLevel(3);
@@ -404,19 +417,25 @@ namespace LunarPanda.Tests
         public void Z11_Exit_CollapsesFlashesAndEndsTheProgram()
         {
             m_host.GoTo(GameStage.MenuScreen);
+            var exit = m_host.StageOf<ExitStage>(GameStage.Exit);
+            // Collapsed to a 4 x 4 point before the flash, whose 2 seconds of game time start in
+            // the frame after the collapse. The clock starts on the game thread in the first frame
+            // that shows the point, which the test thread may see frames later.
+            Stopwatch watch = null;
+            m_host.EachFrame = _ =>
+            {
+                if (watch == null && (Rectangle)Get(exit, "m_effectRect") == new Rectangle(638, 358, 4, 4)) watch = Stopwatch.StartNew();
+            };
             m_host.Press("Right");
             m_host.Press("space");
             m_host.WaitForStage(GameStage.Exit, 1);
-            var exit = m_host.StageOf<ExitStage>(GameStage.Exit);
-            // Collapsed to a 4 x 4 point before the flash.
-            m_host.WaitUntil(() => (Rectangle)Get(exit, "m_effectRect") == new Rectangle(638, 358, 4, 4), 2, "the collapse");
-            var watch = Stopwatch.StartNew();
+            m_host.WaitUntil(() => watch != null, 2, "the collapse");
             while (!m_host.HasEnded)
             {
                 Assert.True(watch.Elapsed.TotalSeconds < 5, "the game should end after the flash");
                 Thread.Sleep(50);
             }
-            Assert.InRange(watch.Elapsed.TotalSeconds, 1.5, 5);
+            Assert.InRange(watch.Elapsed.TotalSeconds, 2, 5);
         }
 
         struct Zone
