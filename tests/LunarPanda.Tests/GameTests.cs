@@ -226,6 +226,11 @@ namespace LunarPanda.Tests
             m_host.On(() => m_host.Stats.Fuel = 120);
             var zone = Zones().First(o => o.Score == LunarSurface.EasyScore);
             Assert.Equal(new Vector2(400, 100), zone.Position);
+            // The view follows a falling panda down to the ground. Put there at once, the panda
+            // would move the view 100 pixels in one frame while the hazards still stand where the
+            // old view put them; on a busy machine the start-of-level invincibility is over by then,
+            // and the force field above the zone would crash the landing.
+            m_host.On(() => Set(m_host.Play, "m_backgroundScroll", 0));
             LandOn(zone, Vector2.Zero, 0);
             m_host.WaitForStage(GameStage.SafeLanding, 3);
 
