@@ -9,6 +9,7 @@ using LunarPanda;
 using LunarPanda.Objects;
 using LunarPanda.Stages;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 
@@ -69,8 +70,10 @@ namespace LunarPanda.Tests
         {
             Time = gameTime;
             if (EachFrame != null) EachFrame(gameTime);
+            // Only the work queued before this frame: work queued while it runs waits for the next
+            // Update, so Frames(n) spans n frames.
             Action work;
-            while (m_work.TryDequeue(out work)) work();
+            for (int count = m_work.Count; count > 0 && m_work.TryDequeue(out work); count--) work();
         }
 
         /// <summary>
@@ -122,6 +125,8 @@ namespace LunarPanda.Tests
             return On(() =>
             {
                 var panda = Play.MrPanda;
+                // The panda is made when the first level starts.
+                if (panda == null) return CurrentStage.ToString();
                 return string.Format("{0}, panda at x {1}, altitude {2}, velocity {3}, angle {4}, scroll {5}, bounds {6}", CurrentStage,
                     Get(panda, "m_x"), Get(panda, "m_altitude"), Get(panda, "m_velocity"), panda.DisplayAngle, Get(Play, "m_backgroundScroll"), panda.CurrentSprite.ScreenBounds);
             });
@@ -174,14 +179,18 @@ namespace LunarPanda.Tests
         }
 
         /// <summary>
-        /// Holds a key down through the window for a few frames.
+        /// Holds a key down through the window until a frame has seen it, then lets go until a
+        /// frame has seen that.
         /// </summary>
         public void Press(string key)
         {
+            // The game reads the keys once a frame, and on a busy machine one frame can outlast a
+            // fixed hold; a key pressed and released between two frames is never seen.
             Xdotool("keydown " + key);
             Thread.Sleep(150);
+            WaitUntil(() => Keyboard.GetState().GetPressedKeys().Length > 0, 5, key + " held down");
             Xdotool("keyup " + key);
-            Frames(3);
+            WaitUntil(() => Keyboard.GetState().GetPressedKeys().Length == 0, 5, key + " released");
         }
 
         public void KeyDown(string key) { Xdotool("keydown " + key); }
