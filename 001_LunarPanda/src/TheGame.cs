@@ -228,8 +228,8 @@ namespace LunarPanda
         public void TakeScreenShot(IGameStage gameStage)
         {
             var graphicsDevice = m_graphics.GraphicsDevice;
-            // A fresh target is made on every call. The stage is drawn without the CRT overlay,
-            // and ScreenShot is replaced.
+            // A fresh target is made on every call and released once copied. The stage is drawn
+            // without the CRT overlay, and ScreenShot is replaced and the old one released.
             var screenBuffer = new RenderTarget2D(graphicsDevice,
                                                   m_graphics.PreferredBackBufferWidth,
                                                   m_graphics.PreferredBackBufferHeight);
@@ -240,7 +240,10 @@ namespace LunarPanda
 
             graphicsDevice.SetRenderTarget(null);
 
+            if (ScreenShot != null)
+                ScreenShot.Dispose();
             ScreenShot = screenBuffer.CreateFixedTexture2D();
+            screenBuffer.Dispose();
         }
 
         public Texture2D ScreenShot { get; private set; }

@@ -41,6 +41,7 @@ namespace LunarPanda.Tests
             m_host.WaitForStage(GameStage.MenuScreen, 10);
             Assert.InRange(seconds.Elapsed.TotalSeconds, videoSeconds, 5);
 
+            var menu = (Menu)Get(m_host.StageOf<MenuStage>(GameStage.MenuScreen), "m_menu");
             foreach (var key in new[] { "Escape", "space" })
             {
                 m_host.GoTo(GameStage.Splash);
@@ -48,6 +49,8 @@ namespace LunarPanda.Tests
                 m_host.Press(key);
                 m_host.WaitForStage(GameStage.MenuScreen, 1.5);
                 Assert.True(watch.Elapsed.TotalSeconds < videoSeconds);
+                // The Escape that skips the splash is not taken again by the menu as a move to Exit.
+                Assert.Equal(0, m_host.SelectedIndex(menu));
             }
         }
 
@@ -123,6 +126,24 @@ namespace LunarPanda.Tests
         [Fact]
         public void J05_Play_FliesCrashesRefuelsAndLandsOnAZone()
         {
+            // The looping sounds of the force fields and the hovercraft play only in a level that has
+            // some.
+            foreach (var (actors, field) in new[] { ("m_forceField", "m_sfx"), ("m_hovercraft", "m_hoverfx") })
+            {
+                var hazards = (LevelActors)Get(m_host.Play, actors);
+                var sound = new RecordingSound();
+                var quiet = Get(hazards, field);
+                m_host.On(() =>
+                {
+                    Set(hazards, field, sound);
+                    hazards.Reset(new LevelData { ForceFields = new LevelData.ForceField[0], Hovercrafts = new LevelData.Hovercraft[0] });
+                });
+                Assert.False(sound.IsPlaying, actors);
+                m_host.On(() => hazards.Reset(TheGame.Instance.Levels[1]));
+                Assert.True(sound.IsPlaying, actors);
+                m_host.On(() => Set(hazards, field, quiet));
+            }
+
             m_host.StartLevel(1);
             var panda = m_host.Play.MrPanda;
             System.Func<Vector2> velocity = () => m_host.On(() => (Vector2)Get(panda, "m_velocity"));
@@ -310,6 +331,16 @@ namespace LunarPanda.Tests
             m_host.GoTo(GameStage.Credits);
             m_host.Press("Escape");
             m_host.WaitForStage(GameStage.MenuScreen, 1);
+
+            // A key held through the end of the finale is the press that opens the credits, and
+            // does not close them.
+            m_host.GoTo(GameStage.Credits);
+            m_host.GoTo(GameStage.Finale);
+            m_host.KeyDown("space");
+            m_host.WaitForStage(GameStage.Credits, 5);
+            m_host.Frames(5);
+            m_host.KeyUp("space");
+            Assert.Equal(GameStage.Credits, m_host.Stage);
         }
 
         [Fact]
@@ -441,6 +472,13 @@ namespace LunarPanda.Tests
                 Thread.Sleep(50);
             }
             Assert.InRange(watch.Elapsed.TotalSeconds, 2, 5);
+        }
+
+        class RecordingSound : ISound
+        {
+            public bool IsPlaying;
+            public void Play(bool forceRestart) { IsPlaying = true; }
+            public void Stop(bool immediate) { IsPlaying = false; }
         }
 
         struct Zone

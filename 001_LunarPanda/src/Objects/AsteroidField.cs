@@ -35,9 +35,8 @@ namespace LunarPanda.Objects {
             foreach (var asteroid in levelData.Asteroids) {
                 // The scale runs from 0.50 to 0.99, since Random.Next excludes its upper bound.
                 var sprite = new Sprite(m_spriteSheet) {Scale = m_random.Next(50, 100)/100f};
-                // Because the upper bound is excluded, the last frame is never chosen as the start
-                // frame.
-                sprite.Animator.Frame = m_random.Next(0, sprite.Animator.FrameCount - 1);
+                // Any frame, the last included, can be the start frame.
+                sprite.Animator.Frame = m_random.Next(0, sprite.Animator.FrameCount);
                 sprite.CenterOrigin();
                 sprite.PreGenerateCollisionData();
                 // A speed under 0.01 means a random one, from 0.3 to 29.7.
@@ -45,7 +44,8 @@ namespace LunarPanda.Objects {
                 var direction = asteroid.Direction == Vector2.Zero
                                     ? new Vector2(m_random.Next(-100, 100)/100f, m_random.Next(-100, 100)/400f)
                                     : asteroid.Direction;
-                direction.Normalize();
+                // A random pick of (0, 0) has no direction to normalize and leaves the asteroid still.
+                if (direction != Vector2.Zero) direction.Normalize();
                 var actor = new LevelActor(m_graphics, sprite) {
                     RotationalVelocity = m_random.Next(-100, 100)/300f,
                     WorldPosition = new Vector2(asteroid.Position.X*m_graphics.PreferredBackBufferWidth, (1 - asteroid.Position.Y)*m_graphics.PreferredBackBufferHeight),

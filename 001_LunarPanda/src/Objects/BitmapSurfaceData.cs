@@ -40,6 +40,7 @@ namespace LunarPanda.Objects {
                     // This must run after the stencil pass: tiles are drawn only where 1 <=
                     // stencil, which keeps them inside the surface shape.
                     DrawTiledMoonTexture(spriteBatch, moonTextureAsset, customSurfaceTexture.Width, customSurfaceTexture.Height, alphaEffect);
+                    alphaEffect.Dispose();
                 }
                 finally {
                     // The target is reset in finally so the back buffer is restored even if
@@ -48,6 +49,8 @@ namespace LunarPanda.Objects {
                 }
             }
             Sprite = new Sprite(target.CreateFixedTexture2D());
+            // The sprite has its own copy, so the full-screen target is released.
+            target.Dispose();
             CreateLandingZones(customSurfaceTexture, font, landingZoneTextures);
         }
 

@@ -59,9 +59,9 @@ namespace LunarPanda.Objects {
                 m_actors.Add(actorB);
                 m_actorPairs.Add(new Pair<ForceFieldActor, ForceFieldActor>(actorA, actorB));
             }
-            // The looping sound starts even when a level has no force fields, unless the list is
-            // null.
-            m_sfx.Play(true);
+            // The looping sound plays only while the level has force fields; a stage switch stops
+            // the one from an earlier level.
+            if (HasActiveActors) m_sfx.Play(true);
         }
 
         /// <summary>

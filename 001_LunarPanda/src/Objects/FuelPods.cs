@@ -67,8 +67,9 @@ namespace LunarPanda.Objects
                 // random pods drift mostly sideways.
                 var direction = fuelPod.Direction == Vector2.Zero ? new Vector2(m_random.Next(-100, 100) / (float)100, m_random.Next(-100, 100) / (float)400) : fuelPod.Direction;
                 // Normalizing keeps the speed equal to fuelPod.Speed whatever the direction
-                // length.
-                direction.Normalize();
+                // length; a random pick of (0, 0) has none and leaves the pod still.
+                if (direction != Vector2.Zero)
+                    direction.Normalize();
                 var actor = new FuelPodActor(m_graphics, sprite)
                 {
                     RotationalVelocity = (m_random.Next(-100, 100) / (float)600),

@@ -81,10 +81,10 @@ namespace LunarPanda.Objects
                                     ? new Vector2(((float) m_random.Next(-100, 100)/100.0f),
                                                   ((float) m_random.Next(-100, 100)/400.0f))
                                     : hovercraft.Direction;
-                // Normalize so that the length of Velocity equals speed. A zero direction can't
-                // reach here, but a random pick of (0, 0) would still give a zero vector to
-                // normalize.
-                direction.Normalize();
+                // Normalize so that the length of Velocity equals speed. A random pick of (0, 0)
+                // has no direction to normalize and leaves the hovercraft in place.
+                if (direction != Vector2.Zero)
+                    direction.Normalize();
 
                 var actor = new HovercraftActor(m_graphics, sprite)
                     {
@@ -97,9 +97,10 @@ namespace LunarPanda.Objects
                 m_actors.Add(actor);
             }
 
-            // Started once per Reset, even when the level has no hovercraft, as long as the list
-            // is not null.
-            m_hoverfx.Play(true);
+            // Started once per Reset, only when the level has hovercraft; a stage switch stops the
+            // one from an earlier level.
+            if (HasActiveActors)
+                m_hoverfx.Play(true);
         }
 
         public override void OnGamePause()

@@ -49,8 +49,8 @@ namespace LunarPanda.Objects {
 
                 Vector2 velocity = new Vector2(m_random.Next(-100, 100), m_random.Next(-40, 40));
                 // Normalising then scaling gives a speed of 5 to 14 whatever the direction; a zero
-                // vector from the draw would not normalise to a unit length.
-                velocity.Normalize();
+                // vector from the draw has no direction and leaves the item still.
+                if (velocity != Vector2.Zero) velocity.Normalize();
                 velocity *= m_random.Next(5, 15);
 
                 var actor = new LevelActor(m_graphics, sprite) {

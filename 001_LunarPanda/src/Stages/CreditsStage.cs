@@ -64,9 +64,13 @@ namespace LunarPanda.Stages
             }
 
             // The first frame is faded in here because the timer only exists after OnEnter and
-            // must be started with a GameTime.
+            // must be started with a GameTime; the flag that the first update's input set is
+            // cleared with it.
             if (JustStarted)
+            {
+                m_isQuitInteraction = false;
                 FadeToFrame(gameTime);
+            }
             JustStarted = false;
 
             // Compared with 0.999 rather than 1 so rounding in Completeness cannot stall the

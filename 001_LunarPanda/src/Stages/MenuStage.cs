@@ -151,8 +151,8 @@ namespace LunarPanda.Stages
             if (m_isQuitInteraction && !JustStarted)
             {
                 m_menu.SelectedIndex = 1;
-                m_isQuitInteraction = false;
             }
+            m_isQuitInteraction = false;
             var acceptedIndex = m_menu.GetAcceptedIndex();
 
             switch (acceptedIndex)
