@@ -73,13 +73,12 @@ namespace GameLibrary
             if (ms > 0) {
                 switch (Direction) {
                     case Dir.Up:
-                        // Step is elapsed/remaining-time of the whole remaining distance; at
-                        // exactly Value 1 going up (or 0 going down) m_msToTarget is 0, and the
-                        // division yields infinity, which the clamp below catches.
-                        Value += (float)ms/m_msToTarget;
+                        // The step is elapsed over the full duration, so the remaining distance
+                        // takes the remaining time, m_msToTarget.
+                        Value += (float)ms/m_durationMs;
                         break;
                     case Dir.Down:
-                        Value -= (float)ms/m_msToTarget;
+                        Value -= (float)ms/m_durationMs;
                         break;
                     case Dir.None:
                         return;

@@ -47,10 +47,11 @@ namespace GameLibrary
             // update current frame
             if (!Started)
             {
-                // The first enabled Update only records the start time and shows frame 0.
+                // The first enabled Update only records the start time and shows the first frame,
+                // which is the last one when reversed.
                 Started = true;
                 m_startTime = gameTime.TotalGameTime.TotalMilliseconds;
-                Frame = 0;
+                Frame = ReverseFrames ? m_frameCount - 1 : 0;
                 return;
             }
 

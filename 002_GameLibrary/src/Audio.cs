@@ -96,7 +96,11 @@ namespace GameLibrary
             public void Stop(bool immediate) {
                 if (m_cue != null) {
                     m_cue.Stop(immediate ? AudioStopOptions.Immediate : AudioStopOptions.AsAuthored);
-                    // Dropping the reference lets the next Play fetch a new cue.
+                    // A cue stopped at once is released here; one stopped as authored may still be
+                    // fading out. Dropping the reference lets the next Play fetch a new cue.
+                    if (immediate) {
+                        m_cue.Dispose();
+                    }
                     m_cue = null;
                 }
             }

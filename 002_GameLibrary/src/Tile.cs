@@ -59,8 +59,9 @@ namespace GameLibrary
         /// </summary>
         private Color GetRawData(float fx, float fy)
         {
-            int x = (int)fx;
-            int y = (int)fy;
+            // Floor, not truncation, so -0.5 is texel -1 and wraps to the last one.
+            int x = (int)System.Math.Floor(fx);
+            int y = (int)System.Math.Floor(fy);
 
             while (x < 0)
                 x += m_texture.Width;

@@ -22,8 +22,8 @@ using Microsoft.Xna.Framework.Graphics;
     /// </summary>
     public void Apply(SpriteBatch spriteBatch, Texture2D source, Texture2D destination)
     {
-      // Buffers only grow, so after a larger texture they may be longer than width * height;
-      // ModifyTexture must index with the passed width and height.
+      // The buffers are sized to the source, width * height, as the whole-array GetData and
+      // SetData need.
       m_sourceBuffer.SetSize(source.Width, source.Height);
       m_destBuffer.SetSize(source.Width, source.Height);
       source.GetData(m_sourceBuffer.Buffer);

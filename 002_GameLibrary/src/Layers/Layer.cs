@@ -250,9 +250,8 @@ namespace GameLibrary.Layers
         }
 
         protected static void Save(Texture2D texture, string file) {
-            // OpenOrCreate does not truncate, so a longer existing file keeps its trailing bytes
-            // after a shorter PNG is written.
-            using (var stream = new FileStream(file, FileMode.OpenOrCreate)) {
+            // Create truncates an existing file, so no bytes of a longer earlier PNG are left.
+            using (var stream = new FileStream(file, FileMode.Create)) {
                 texture.SaveAsPng(stream, texture.Width, texture.Height);
             }
         }
@@ -288,9 +287,10 @@ namespace GameLibrary.Layers
         }
 
         public virtual void Dispose() {
-            // Hiding first keeps a disposed layer from drawing; disposable children are released,
-            // and the render targets are freed last.
+            // Hiding first keeps a disposed layer from drawing, and giving up focus keeps it from
+            // taking input; disposable children are released, and the render targets are freed last.
             IsVisible = false;
+            SetHasInputFocus(false);
             if (m_gameObjects != null) {
                 foreach (var r in m_gameObjects.OfType<IDisposable>()) {
                     r.Dispose();

@@ -44,15 +44,14 @@ using Microsoft.Xna.Framework.Graphics;
 
     public override void Remove(ILayer layer, bool dispose = false)
     {
-      // Children are never disposed here, whatever dispose says. First throws if the layer was not
-      // added through the factor overload.
-      base.Remove(layer, false);
+      // First throws if the layer was not added through the factor overload.
+      base.Remove(layer, dispose);
       m_layerInfos.Remove(m_layerInfos.First(o => o.Layer == layer));
     }
 
     public override void Clear(bool dispose = false)
     {
-      base.Clear(false);
+      base.Clear(dispose);
       m_layerInfos.Clear();
     }
 
@@ -67,10 +66,10 @@ using Microsoft.Xna.Framework.Graphics;
 
       foreach (var info in m_layerInfos)
       {
-        // Children stay at factor times this layer's offset. Example: Left 200 and factor 0.5 give
-        // 100.
-        info.Layer.Left = Left * info.MovementFactor;
-        info.Layer.Top = Top * info.MovementFactor;
+        // Children are drawn inside this layer, so they take back the part of its offset they do
+        // not follow. Example: Left 200 and factor 0.5 give -100, which puts the child at 100.
+        info.Layer.Left = Left * (info.MovementFactor - 1);
+        info.Layer.Top = Top * (info.MovementFactor - 1);
       }
     }
   }

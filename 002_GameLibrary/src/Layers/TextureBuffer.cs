@@ -10,8 +10,8 @@ using Microsoft.Xna.Framework;
 
     public void SetSize(int width, int height)
     {
-      // Grows only; a smaller request keeps the old array and its stride.
-      if (m_colors == null || m_bufferWidth < width || m_bufferHeight < height)
+      // A new size gets a new array, so the whole array always matches the texture's data.
+      if (m_colors == null || m_bufferWidth != width || m_bufferHeight != height)
       {
         m_colors = new Color[width * height];
         m_bufferWidth = width;
@@ -23,7 +23,7 @@ using Microsoft.Xna.Framework;
 
     public int GetIndexFromCoord(int x, int y)
     {
-      // Uses the stored stride, which can exceed the current texture width after a shrink.
+      // The stride is the width of the last SetSize.
       return y * m_bufferWidth + x;
     }
   }
