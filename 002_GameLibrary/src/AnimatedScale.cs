@@ -64,9 +64,9 @@ namespace GameLibrary
                 // The remaining duration scales with the distance still to cover: with 2000 ms and
                 // Value 0.25, going up takes 0.75*2000 = 1500 ms for the remaining 0.75.
                 var dir = Direction == Dir.Up ? Dir.Down : Dir.Up;
-                var opp = dir == Dir.Up ? 1 - Value : Value;
-                var yrOm = 1 - opp;
-                m_msToTarget = yrOm*m_durationMs;
+                var covered = dir == Dir.Up ? 1 - Value : Value;
+                var remaining = 1 - covered;
+                m_msToTarget = remaining*m_durationMs;
                 m_directionChanged = false;
             }
 

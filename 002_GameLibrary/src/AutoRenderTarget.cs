@@ -16,13 +16,13 @@ namespace GameLibrary
         /// Static, so only one instance may be active across all devices at a time; a second one
         /// before dispose throws.
         /// </summary>
-        private static bool m_isRenderTargetSet;
+        private static bool s_isRenderTargetSet;
 
         public AutoRenderTarget(GraphicsDevice graphicsDevice, RenderTarget2D target) {
-            if (m_isRenderTargetSet) {
+            if (s_isRenderTargetSet) {
                 throw new InvalidOperationException("Nested render target detected.");
             }
-            m_isRenderTargetSet = true;
+            s_isRenderTargetSet = true;
             m_graphicsDevice = graphicsDevice;
             m_originalTargets = graphicsDevice.GetRenderTargets();
             m_graphicsDevice.SetRenderTarget(target);
@@ -30,7 +30,7 @@ namespace GameLibrary
 
         public void Dispose() {
             m_graphicsDevice.SetRenderTargets(m_originalTargets);
-            m_isRenderTargetSet = false;
+            s_isRenderTargetSet = false;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace GameLibrary
         /// <summary>
         ///     The current text
         /// </summary>
-        private string m_s;
+        private string m_text;
 
         /// <summary>
         ///     <see cref="IsFocused" />
@@ -69,13 +69,13 @@ namespace GameLibrary
         /// </summary>
         public string Text
         {
-            get { return m_s; }
+            get { return m_text; }
             set
             {
                 // Setting the same string again skips the re-measuring.
-                if (m_s == value) return;
-                m_s = value;
-                var size = m_font.MeasureString(m_s);
+                if (m_text == value) return;
+                m_text = value;
+                var size = m_font.MeasureString(m_text);
                 // Centring the origin makes the rotation and the scale act around the middle of
                 // the text instead of its top-left corner.
                 m_origin = new Vector2(size.X/2, size.Y/2);

@@ -2,7 +2,7 @@ namespace GameLibrary
 {
 	public interface IAudio
 	{
-        ISound Request(string titlemusic);
+        ISound Request(string name);
         void StopAll();
         void Update();
 	}

@@ -15,7 +15,7 @@ namespace GameLibrary
     private readonly float m_minStretch;
     private readonly float m_maxStretch;
     
-    private readonly Stopwatch m_gameTime;
+    private readonly Stopwatch m_stopwatch;
 
     public SpriteStretchEasing(int periodMs, float bounceFactor)
     {
@@ -23,13 +23,13 @@ namespace GameLibrary
       m_minStretch = 1 - bounceFactor;
       m_maxStretch = 1 + bounceFactor;
       
-      m_gameTime = Stopwatch.StartNew();
+      m_stopwatch = Stopwatch.StartNew();
     }
 
     public void Ease(ref float radians, ref float xScale, ref float yScale, ref Vector2 position)
     {
       // Stopwatch time wraps each period, so the phase stays bounded over long runs.
-      float currentTimeMs = m_gameTime.ElapsedMilliseconds % m_periodMs;
+      float currentTimeMs = m_stopwatch.ElapsedMilliseconds % m_periodMs;
       
       var sineTheta = (currentTimeMs / (m_periodMs)) * ((Math.PI) * 2);
 
@@ -55,7 +55,7 @@ namespace GameLibrary
     private readonly float m_minStretch;
     private readonly float m_maxStretch;
 
-    private readonly Stopwatch m_gameTime;
+    private readonly Stopwatch m_stopwatch;
 
     public SpritePulseEasing(int periodMs, float bounceFactor)
     {
@@ -63,12 +63,12 @@ namespace GameLibrary
       m_minStretch = 1 - bounceFactor;
       m_maxStretch = 1 + bounceFactor;
 
-      m_gameTime = Stopwatch.StartNew();
+      m_stopwatch = Stopwatch.StartNew();
     }
 
     public void Ease(ref float radians, ref float xScale, ref float yScale, ref Vector2 position)
     {
-      float currentTimeMs = m_gameTime.ElapsedMilliseconds % m_periodMs;
+      float currentTimeMs = m_stopwatch.ElapsedMilliseconds % m_periodMs;
 
       var sineTheta = (currentTimeMs / (m_periodMs)) * ((Math.PI) * 2);
 

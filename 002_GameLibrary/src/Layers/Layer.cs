@@ -28,7 +28,7 @@ namespace GameLibrary.Layers
         /// When set, every draw writes the active target to a PNG file, so it is meant only for
         /// local diagnosis.
         /// </summary>
-        private static bool m_isDebugging = false;
+        private static bool s_isDebugging = false;
         protected abstract void DrawImpl(SpriteBatch spriteBatch);
 
         public Rectangle Bounds {
@@ -148,7 +148,7 @@ namespace GameLibrary.Layers
             RenderSelf(spriteBatch);
             ApplyEffects(spriteBatch);
 
-            if (m_isDebugging) {
+            if (s_isDebugging) {
                 Save(ActiveTarget, "c:/users/devuser/desktop/" + (Name ?? "out") + ".png");
             }
 

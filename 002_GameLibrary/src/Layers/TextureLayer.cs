@@ -20,13 +20,13 @@ using Microsoft.Xna.Framework.Graphics;
       spriteBatch.End();
     }
 
-    public void AlightRight()
+    public void AlignRight()
     {
       // Requires a parent; the result is in the parent's coordinate space plus its own offset.
       Left = Parent.Left + Parent.Width - Width;
     }
 
-    public void AlightBottom()
+    public void AlignBottom()
     {
       Top = Parent.Top + Parent.Height - Height;
     }
