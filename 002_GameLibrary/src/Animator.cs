@@ -58,7 +58,7 @@ namespace GameLibrary
             var totalMs = gameTime.TotalGameTime.TotalMilliseconds - m_startTime;
             // Frame is floor(seconds * FramesPerSecond): 0.5 s at 12 fps gives 6, which wraps to 2
             // with Repeat and 4 frames. At 0 fps it stays on frame 0.
-            int calcFrame = (int)(((double)(totalMs / 1000.0)) * FramesPerSecond);
+            int calcFrame = (int)(totalMs / 1000.0 * FramesPerSecond);
 
             if (Repeat)
             {

@@ -34,13 +34,12 @@ namespace GameLibrary
 
         public void Draw(SpriteBatch spriteBatch)
         {
-            var transitionFactor = m_transitionFactor;
             // The two alphas sum to 1: at factor 0.25 the old screen draws at 0.75 and the new one
             // at 0.25. RGB is tinted by maxBrightness.
             if (m_currentScreen != null)
-                spriteBatch.Draw(m_currentScreen, Vector2.Zero, new Color(m_maxBrightness, m_maxBrightness, m_maxBrightness, 1f - transitionFactor));
+                spriteBatch.Draw(m_currentScreen, Vector2.Zero, new Color(m_maxBrightness, m_maxBrightness, m_maxBrightness, 1f - m_transitionFactor));
             if (m_targetScreen != null)
-                spriteBatch.Draw(m_targetScreen, Vector2.Zero, new Color(m_maxBrightness, m_maxBrightness, m_maxBrightness, transitionFactor));
+                spriteBatch.Draw(m_targetScreen, Vector2.Zero, new Color(m_maxBrightness, m_maxBrightness, m_maxBrightness, m_transitionFactor));
         }
 
         /// <summary>

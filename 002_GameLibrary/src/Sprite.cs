@@ -474,10 +474,7 @@ namespace GameLibrary
         {
             // The caller keeps x and y in range. The BitArray only checks the flat index, so an x
             // past Width reads into the next row.
-            var sheetRect = SheetRect;
-            var maskY = y;
-            var maskX = x;
-            return Mask[maskY * sheetRect.Width + maskX];
+            return Mask[y * SheetRect.Width + x];
         }
 
         #endregion Mask Generator

@@ -46,8 +46,7 @@ namespace GameLibrary
             Vector4 aaColor = Vector4.Zero;
             foreach (var color in m_sampleList)
             {
-                var v = color.ToVector4();
-                aaColor += v;
+                aaColor += color.ToVector4();
             }
 
             return Color.FromNonPremultiplied(aaColor / m_sampleList.Count);

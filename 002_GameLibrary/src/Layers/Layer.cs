@@ -270,7 +270,7 @@ namespace GameLibrary.Layers
             // whole pixels.
             pt.X += (int)Left;
             pt.Y += (int)Top;
-            return Parent == null ? pt : ((IDrawArea)Parent).MapToRoot(pt);
+            return Parent == null ? pt : Parent.MapToRoot(pt);
         }
 
         public Rectangle MapToRoot(Rectangle rect)
@@ -279,7 +279,7 @@ namespace GameLibrary.Layers
             // truncating, so fractional offsets round once per level here rather than being added
             // to an integer.
             rect.Location = new Point((int)(Left + rect.X), (int)(Top + rect.Y));
-            return Parent == null ? rect : ((IDrawArea)Parent).MapToRoot(rect);
+            return Parent == null ? rect : Parent.MapToRoot(rect);
         }
 
         protected static Microsoft.Xna.Framework.Color CreateWhite(float opacity) {
