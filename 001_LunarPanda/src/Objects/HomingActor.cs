@@ -13,12 +13,12 @@ namespace LunarPanda.Objects
             m_speed = speed;
         }
 
-        protected override void UpdateVelocity(GameTime gameTime, Sprite brivoLorSprite)
+        protected override void UpdateVelocity(GameTime gameTime, Sprite mrPandaSprite)
         {
             // Screen Y points down, so the Y difference is reversed to match world Y pointing up.
             var vector = new Vector2(
-                brivoLorSprite.Position.X - Sprite.Position.X,
-                Sprite.Position.Y - brivoLorSprite.Position.Y);
+                mrPandaSprite.Position.X - Sprite.Position.X,
+                Sprite.Position.Y - mrPandaSprite.Position.Y);
 
             // This yields NaN when the actor and target share a position.
             vector.Normalize();

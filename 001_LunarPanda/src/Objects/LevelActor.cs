@@ -57,13 +57,13 @@ namespace LunarPanda.Objects
             m_firstCall = true;
         }
 
-        public virtual void Update(GameTime gameTime, Sprite brivoLorSprite, int backgroundScroll)
+        public virtual void Update(GameTime gameTime, Sprite mrPandaSprite, int backgroundScroll)
         {
             // Velocity and position adjustment are skipped on the first frame, because
             // Sprite.Position (which homing uses) has not yet been mapped from WorldPosition.
             if (!m_firstCall)
             {
-                UpdateVelocity(gameTime, brivoLorSprite);
+                UpdateVelocity(gameTime, mrPandaSprite);
             }
 
             Sprite.Animator.Update(gameTime);
@@ -164,7 +164,7 @@ namespace LunarPanda.Objects
             return new Vector2(world.X, m_graphics.PreferredBackBufferHeight - world.Y + backgroundScroll);
         }
 
-        protected virtual void UpdateVelocity(GameTime gameTime, Sprite brivoLorSprite)
+        protected virtual void UpdateVelocity(GameTime gameTime, Sprite mrPandaSprite)
         {
         }
 

@@ -36,7 +36,7 @@ namespace LunarPanda.Objects {
         /// Vertical probe offsets as fractions of sprite height below the origin; together with the
         /// x factors this gives 3 x 4 = 12 probe points.
         /// </summary>
-        private readonly float[] m_landingFloats = new[] { 0.25f, 0.5f, 0.75f, 1.0f };
+        private readonly float[] m_yDeltaFactors = new[] { 0.25f, 0.5f, 0.75f, 1.0f };
         private List<ILandingTarget> m_landingTargets;
 
         private Vector2 m_sizePixels;
@@ -173,7 +173,7 @@ namespace LunarPanda.Objects {
         private bool IsLandingStickInGround() {
             foreach (var horzDistance in m_xDeltaFactors) {
                 var leftRightFactor = (float)horzDistance;
-                foreach (var vertDistance in m_landingFloats) {
+                foreach (var vertDistance in m_yDeltaFactors) {
                     var upDownFactor = (float)vertDistance;
 
                     var landingStickEnd = GetEndOfLandingStick(leftRightFactor, upDownFactor);

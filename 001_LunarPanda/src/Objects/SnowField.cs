@@ -29,12 +29,12 @@ namespace LunarPanda.Objects
                 // part of a taller scrolling background.
                 int startAlt = screenHeight * 2 - m_random.Next(0, (int)(screenHeight * 0.5));
                 int initialX = m_random.Next(0, screenWidth);
-                // Passed to Flake as its sway frequency: 0.02 to 0.18 oscillations per second.
-                float scale = (m_random.Next(1, 10) / 50.0f);
+                // The sway frequency runs from 0.02 to 0.18.
+                float oscillationsPerSecond = (m_random.Next(1, 10) / 50.0f);
                 // A random starting time of up to 100 seconds spreads the flakes along their fall
                 // so they do not begin together.
                 int initialTimeMs = m_random.Next(0, 100000);
-                m_flakes.Add(new Flake(sizeFactor, speed, startAlt, initialX, initialTimeMs, scale));
+                m_flakes.Add(new Flake(sizeFactor, speed, startAlt, initialX, initialTimeMs, oscillationsPerSecond));
             }
         }
 

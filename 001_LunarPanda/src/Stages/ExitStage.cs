@@ -82,13 +82,12 @@ namespace LunarPanda.Stages
                 m_initPhase3 = false;
             }
 
-            // The names are crossed: phase 1 drives the height and phase 2 drives the width.
-            double yCompletePercent = 1 - m_phase2Scale.Completeness(gameTime);
-            double xCompletePercent = 1 - m_phase1Scale.Completeness(gameTime);
+            double xCompletePercent = 1 - m_phase2Scale.Completeness(gameTime);
+            double yCompletePercent = 1 - m_phase1Scale.Completeness(gameTime);
 
             // Clamped to 4 pixels so the collapsed image stays visible as a thin line.
-            m_effectRect.Width = (int)Math.Max(m_screenRect.Width * yCompletePercent, 4);
-            m_effectRect.Height = (int)Math.Max(m_screenRect.Height * xCompletePercent, 4);
+            m_effectRect.Width = (int)Math.Max(m_screenRect.Width * xCompletePercent, 4);
+            m_effectRect.Height = (int)Math.Max(m_screenRect.Height * yCompletePercent, 4);
             m_effectRect.X = (m_screenRect.Width - m_effectRect.Width) / 2;
             m_effectRect.Y = (m_screenRect.Height - m_effectRect.Height) / 2;
 

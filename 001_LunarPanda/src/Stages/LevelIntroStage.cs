@@ -224,12 +224,12 @@ namespace LunarPanda.Stages
             Rectangle iconRect = square;
             iconRect.Inflate(-6, -6);
             // Text must be above black box
-            Rectangle grayRect = new Rectangle(square.Right, square.Top, m_graphics.PreferredBackBufferWidth - square.Right, 40);
+            Rectangle headerRect = new Rectangle(square.Right, square.Top, m_graphics.PreferredBackBufferWidth - square.Right, 40);
             // Text will be drawn here
-            Rectangle textRect = new Rectangle(grayRect.Left, grayRect.Bottom, grayRect.Width, grayRect.Height);
-            spriteBatch.DrawFilledRect(grayRect, Color.Red);
+            Rectangle textRect = new Rectangle(headerRect.Left, headerRect.Bottom, headerRect.Width, headerRect.Height);
+            spriteBatch.DrawFilledRect(headerRect, Color.Red);
             spriteBatch.DrawFilledRect(textRect, Color.Black);
-            spriteBatch.DrawString(m_font, "Panda Information Network", new Vector2(grayRect.Left + 16, grayRect.Top + 8), Color.White);
+            spriteBatch.DrawString(m_font, "Panda Information Network", new Vector2(headerRect.Left + 16, headerRect.Top + 8), Color.White);
             spriteBatch.DrawString(m_font, m_tickerText, new Vector2((float)(textRect.Left - m_tickerPixelScroll), textRect.Top + 8), Color.White);
             spriteBatch.DrawFilledRect(square, Color.White);
             spriteBatch.Draw(m_planetIcon, iconRect, Color.White);

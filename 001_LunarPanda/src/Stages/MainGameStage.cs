@@ -218,14 +218,14 @@ namespace LunarPanda.Stages
                     return;
                 }
                 
-                LevelActor closestActor;
+                LevelActor collidingActor;
                 foreach (var actors in m_levelActors)
                 {
-                    if (actors.CollidesWith(MrPanda.CurrentSprite, out closestActor))
+                    if (actors.CollidesWith(MrPanda.CurrentSprite, out collidingActor))
                     {
                         bool goToFrakStage;
-                        bool goToOwStage;
-                        actors.OnCollision(closestActor, GameStats, LevelData, out goToFrakStage, out goToOwStage);
+                        bool goToFinaleStage;
+                        actors.OnCollision(collidingActor, GameStats, LevelData, out goToFrakStage, out goToFinaleStage);
                         if (goToFrakStage)
                         {
                             // While invincible a fatal hit is ignored: the panda still moves but
@@ -238,7 +238,7 @@ namespace LunarPanda.Stages
                             GoToNextStage(false, 0);
                             return;
                         }
-                        if (goToOwStage)
+                        if (goToFinaleStage)
                         {
                             m_flyingMusic.Stop();
                             m_theGame.GameStage = TheGame.IsTrialMode ? GameStage.MenuScreen : GameStage.Finale;
