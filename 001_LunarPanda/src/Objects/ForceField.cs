@@ -106,8 +106,7 @@ namespace LunarPanda.Objects {
             /// </summary>
             protected override void UpdateVelocity(GameTime gameTime, Sprite mrPandaSprite) {
                 if (Velocity.X > 0) {
-                    var ssb = Sprite.ScreenBounds;
-                    if (ssb.Left >= m_graphics.PreferredBackBufferWidth) {
+                    if (Sprite.ScreenBounds.Left >= m_graphics.PreferredBackBufferWidth) {
                         WorldPosition = new Vector2(WorldPosition.X - (m_graphics.PreferredBackBufferWidth*2 + m_gap*2), WorldPosition.Y);
                     }
                 }

@@ -150,7 +150,7 @@ namespace LunarPanda.Objects
             // and the highest sits near row 0.
             m_points = processedPoints.Select(o => new Vector2((int)o.X, surfaceHeight - (int)(o.Y - lowestY + GroundMargin))).ToList();
 
-            return (int)surfaceHeight;
+            return surfaceHeight;
         }
 
         /// <summary>
@@ -247,8 +247,7 @@ namespace LunarPanda.Objects
                 return Color.Transparent;
             }
 
-            // Y is already an int here, so the +0.5 has no effect.
-            return buffer[x + myTexture.Width * (int)(y + 0.5)];
+            return buffer[x + myTexture.Width * y];
         }
     }
 }

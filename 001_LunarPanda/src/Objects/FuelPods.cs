@@ -65,14 +65,14 @@ namespace LunarPanda.Objects
 
                 // A zero direction means random. The Y range is a quarter of the X range, so
                 // random pods drift mostly sideways.
-                var direction = fuelPod.Direction == Vector2.Zero ? new Vector2(m_random.Next(-100, 100) / (float)100, m_random.Next(-100, 100) / (float)400) : fuelPod.Direction;
+                var direction = fuelPod.Direction == Vector2.Zero ? new Vector2(m_random.Next(-100, 100) / 100f, m_random.Next(-100, 100) / 400f) : fuelPod.Direction;
                 // Normalizing keeps the speed equal to fuelPod.Speed whatever the direction
                 // length; a random pick of (0, 0) has none and leaves the pod still.
                 if (direction != Vector2.Zero)
                     direction.Normalize();
                 var actor = new FuelPodActor(m_graphics, sprite)
                 {
-                    RotationalVelocity = (m_random.Next(-100, 100) / (float)600),
+                    RotationalVelocity = (m_random.Next(-100, 100) / 600f),
                     WorldPosition = new Vector2(fuelPod.Position.X * m_graphics.PreferredBackBufferWidth, (1 - fuelPod.Position.Y) * m_graphics.PreferredBackBufferHeight),
                     Velocity = direction * fuelPod.Speed
                 };

@@ -78,8 +78,8 @@ namespace LunarPanda.Objects
                 // 100, so a random direction stays mostly horizontal, for example (0.5, 0.1)
                 // before normalizing.
                 var direction = hovercraft.Direction == Vector2.Zero
-                                    ? new Vector2(((float) m_random.Next(-100, 100)/100.0f),
-                                                  ((float) m_random.Next(-100, 100)/400.0f))
+                                    ? new Vector2(m_random.Next(-100, 100)/100.0f,
+                                                  m_random.Next(-100, 100)/400.0f)
                                     : hovercraft.Direction;
                 // Normalize so that the length of Velocity equals speed. A random pick of (0, 0)
                 // has no direction to normalize and leaves the hovercraft in place.
@@ -90,7 +90,7 @@ namespace LunarPanda.Objects
                     {
                         WorldPosition =new Vector2(
                             hovercraft.Position.X*m_graphics.PreferredBackBufferWidth,
-                            (((float) 1.0 - hovercraft.Position.Y))*m_graphics.PreferredBackBufferHeight + SpriteInfo[index].YOffset),
+                            (1f - hovercraft.Position.Y)*m_graphics.PreferredBackBufferHeight + SpriteInfo[index].YOffset),
                         Velocity = direction*speed,
                     };
 

@@ -172,7 +172,7 @@ namespace LunarPanda.Objects
 
             // Fuel is clamped to the level's starting amount so the bar never goes past its
             // 230-pixel width. InitialFuel must not be zero.
-            var fuel = MathHelper.Min(m_mainGameStage.GameStats.Fuel, (float)m_mainGameStage.LevelData.InitialFuel);
+            var fuel = MathHelper.Min(m_mainGameStage.GameStats.Fuel, m_mainGameStage.LevelData.InitialFuel);
             var fuelPercentage = fuel/m_mainGameStage.LevelData.InitialFuel;
             var fuelButtonWidth = fuelPercentage*230;
 

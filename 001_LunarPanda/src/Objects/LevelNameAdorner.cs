@@ -30,7 +30,7 @@ namespace LunarPanda.Objects {
             m_font = font;
             m_levelName = levelName;
             // The banner sits 30 pixels above the bottom of the back buffer.
-            m_y = (int) (graphics.PreferredBackBufferHeight - (Height + 30));
+            m_y = graphics.PreferredBackBufferHeight - (Height + 30);
             m_levelNameBounds = m_font.MeasureString(m_levelName);
             // The width is at least a third of the screen, and wider for long names so there are
             // 100 pixels beyond the text.

@@ -63,9 +63,9 @@ namespace LunarPanda.Objects
 
                 var actor = new MineActor(sprite, mine.Speed, m_graphics)
                     {
-                        RotationalVelocity = (float)((((float)m_random.Next(1, 4) / 100.0f)) * 2.0 * Math.PI),
+                        RotationalVelocity = (float)(m_random.Next(1, 4) / 100.0f * 2.0 * Math.PI),
                         WorldPosition = new Vector2(mine.Position.X*m_graphics.PreferredBackBufferWidth,
-                                                    ((float) 1.0 - mine.Position.Y)*m_graphics.PreferredBackBufferHeight),
+                                                    (1f - mine.Position.Y)*m_graphics.PreferredBackBufferHeight),
                         IsActive = !mine.DelayedStart,
                         InitialXTarget = mine.InitialXTarget * m_graphics.PreferredBackBufferWidth
                     };

@@ -171,11 +171,8 @@ namespace LunarPanda.Objects {
         /// ||
         /// </summary>
         private bool IsLandingStickInGround() {
-            foreach (var horzDistance in m_xDeltaFactors) {
-                var leftRightFactor = (float)horzDistance;
-                foreach (var vertDistance in m_yDeltaFactors) {
-                    var upDownFactor = (float)vertDistance;
-
+            foreach (var leftRightFactor in m_xDeltaFactors) {
+                foreach (var upDownFactor in m_yDeltaFactors) {
                     var landingStickEnd = GetEndOfLandingStick(leftRightFactor, upDownFactor);
 
                     foreach (var target in m_landingTargets) {

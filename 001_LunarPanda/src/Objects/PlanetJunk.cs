@@ -31,15 +31,14 @@ namespace LunarPanda.Objects {
 
         private static IList<LevelData.PlanetJunk> GetAllItems(LevelData levelData) {
             var items = levelData.PlanetJunkItems ?? Enumerable.Empty<LevelData.PlanetJunk>();
-            var result = items;
 
             // add embedded floating islands if they exist
             if (levelData.FloatingIslands != null) {
                 // Union also drops duplicate entries as judged by the items' equality.
-                result = result.Union(levelData.FloatingIslands);
+                items = items.Union(levelData.FloatingIslands);
             }
 
-            return result.ToList();
+            return items.ToList();
         }
 
         /// <summary>

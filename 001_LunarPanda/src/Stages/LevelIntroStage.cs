@@ -264,12 +264,9 @@ namespace LunarPanda.Stages
                 while (m_font.MeasureString(m_tickerText).X < m_graphics.PreferredBackBufferWidth)
                     m_tickerText += LevelData.LevelTicker;
 
-                var chars = from o in m_tickerText
-                            select o;
-
                 // Widths are only measured for characters new to the cache, which is never
                 // cleared.
-                foreach (char c in chars.Distinct().Where(o => !m_tickerCharWidth.ContainsKey(o)))
+                foreach (char c in m_tickerText.Distinct().Where(o => !m_tickerCharWidth.ContainsKey(o)))
                     m_tickerCharWidth[c] = m_font.MeasureString(c.ToString()).X;
             }
         }

@@ -184,8 +184,6 @@ namespace LunarPanda.Stages
 
         public void Update(GameTime gameTime)
         {
-            var isActive = TheGame.Instance.IsActive;
-
             m_pauseInputDetector.Update();
 
             // Opening the system Guide forces a pause so play does not continue underneath it.
