@@ -70,9 +70,9 @@ namespace LunarPanda.Objects {
                         // The Y coordinate is stored as height above the bottom of the bitmap.
                         var location = new Vector2(x, customSurfaceTexture.Height - y);
                         if (isRed)
-                            LandingZones.Add(new LandingZone(m_graphics, 5, location, font, new Sprite(landingZoneTextures[0])));
+                            LandingZones.Add(new LandingZone(m_graphics, LunarSurface.EasyScore, location, font, new Sprite(landingZoneTextures[0])));
                         else
-                            LandingZones.Add(new LandingZone(m_graphics, 10, location, font, new Sprite(landingZoneTextures[1])));
+                            LandingZones.Add(new LandingZone(m_graphics, LunarSurface.NormalScore, location, font, new Sprite(landingZoneTextures[1])));
                     }
                 }
             }

@@ -45,12 +45,12 @@ namespace LunarPanda.Objects
 
                 if (m_zoneMap[i] == 'E' && m_zoneMap[i - 1] != 'E')
                 {
-                    LandingZones.Add(new LandingZone(m_graphics, 5, landingZonePoint, font, new Sprite(landingZoneTextures[0])));
+                    LandingZones.Add(new LandingZone(m_graphics, LunarSurface.EasyScore, landingZonePoint, font, new Sprite(landingZoneTextures[0])));
                 }
 
                 if (m_zoneMap[i] == 'N' && m_zoneMap[i - 1] != 'N')
                 {
-                    LandingZones.Add(new LandingZone(m_graphics, 10, landingZonePoint, font, new Sprite(landingZoneTextures[1])));
+                    LandingZones.Add(new LandingZone(m_graphics, LunarSurface.NormalScore, landingZonePoint, font, new Sprite(landingZoneTextures[1])));
                 }
             }
 
@@ -78,8 +78,8 @@ namespace LunarPanda.Objects
             // Gives the number of point steps that cover 50 px (35 px for normal zones), rounded
             // up by the +0.5. For example, with 12 px spacing, 50/12 + 0.5 = 4.67, which rounds to
             // 5.
-            var charsPerZoneEasy = (int)Math.Round(50 / (m_points[1].X - m_points[0].X) + 0.5f);
-            var charsPerZoneNormal = (int)Math.Round(35 / (m_points[1].X - m_points[0].X) + 0.5f);
+            var charsPerZoneEasy = (int)Math.Round(LandingZone.EasyFlatWidth / (m_points[1].X - m_points[0].X) + 0.5f);
+            var charsPerZoneNormal = (int)Math.Round(LandingZone.FlatWidth / (m_points[1].X - m_points[0].X) + 0.5f);
 
             string zoneMap;
             // Placements may overlap or touch, so the map is redrawn until it has exactly the

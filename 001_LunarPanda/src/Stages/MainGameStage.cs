@@ -458,8 +458,8 @@ namespace LunarPanda.Stages
 
             // Safe only within 7 degrees either side of upright and at display speed 20 or less;
             // even then a zero foot score from GetScoreFromFeet is unsafe.
-            var isAngleSafe = Math.Abs(MrPanda.DisplayAngle) <= 7;
-            var isSpeedSafe = MrPanda.DisplaySpeed <= 20;
+            var isAngleSafe = Math.Abs(MrPanda.DisplayAngle) <= Panda.MaxLandingAngle;
+            var isSpeedSafe = MrPanda.DisplaySpeed <= Panda.MaxLandingSpeed;
             if (isAngleSafe && isSpeedSafe)
             {
                 Vector2 leftFoot;
