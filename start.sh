@@ -17,4 +17,4 @@ if [ ! -e /dev/snd ] && [ -z "${ALSOFT_DRIVERS:-}" ]; then
     export ALSOFT_DRIVERS=null
 fi
 
-exec dotnet run --project 001_LunarPanda/LunarPanda.csproj
+exec dotnet run --project LunarPanda/LunarPanda.csproj
